@@ -106,6 +106,15 @@ namespace Agilent.BasebandStudio.N5103.BER.Engine
         }
 
         /// <summary>
+        /// Each read of an output port comes from the next frame's rate matching module.
+        /// </summary>
+        internal override object[] GetBlockData(int outPortNo)
+        {
+            m_OutputNode[outPortNo].ConnectSourceCoder(m_rmModule[outPortNo][m_outFrameCounter[outPortNo]++ % m_trchParam[outPortNo].TTI.nFrames]);
+            return base.GetBlockData(outPortNo);
+        }
+
+        /// <summary>
         /// Make connection between CoderNode and InputNode.
         /// Call this method no more than the number of input nodes.
         /// Otherwise, IndexOutOfRangeException will be thrown.

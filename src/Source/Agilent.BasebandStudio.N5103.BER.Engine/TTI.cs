@@ -3,17 +3,6 @@ using System;
 namespace Agilent.BasebandStudio.N5103.BER.Engine
 {
     /// <summary>
-    /// TTI の Enum
-    /// </summary>
-    internal enum TTIEnum
-    {
-        TTI_10msec,
-        TTI_20msec,
-        TTI_40msec,
-        TTI_80msec
-    };
-
-    /// <summary>
     /// TTI の 10msec フレーム単位での取り扱いを可能にする
     /// </summary>
     internal class TTI

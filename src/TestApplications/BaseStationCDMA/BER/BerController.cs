@@ -1168,7 +1168,7 @@ namespace Agilent.BasebandStudio.N5103.BER
          PassFailResult = PassFailLimit > BEROrBLERResult ? PassFail.Pass : PassFail.Fail;
       }
 
-      private DpdchSetting Dpdch_Rmc12_2Setup()
+      internal DpdchSetting Dpdch_Rmc12_2Setup()
       {
          SlotFormat dpchSf = new SlotFormat(DPDCHSlotFormat);
          TrChSetting[] dchSetting = new TrChSetting[2];

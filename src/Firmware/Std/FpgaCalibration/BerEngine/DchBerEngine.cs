@@ -158,7 +158,7 @@ namespace Agilent.BasebandStudio.N5103.BER.Engine {
             object[] sourceData = new object[_symbolsPerMaxTti];
             int nBlock = (iqData.Length - _symbolsPerMaxTti) / _symbolsPerFrame;
 
-            for (int b = 0; b <= nBlock; ++b) {
+            for (int b = 0; b <= nBlock || result; ++b) {
                 if (result == true) {
                     int numUsedInputSymbol = (b - 1) * _symbolsPerFrame + _symbolsPerMaxTti;
                     _restSymbols = new object[iqData.Length - numUsedInputSymbol];

@@ -225,10 +225,11 @@ namespace Agilent.BasebandStudio.N5103.BER
             }
             if (DiagSwDemodBitCapture == BerDiagDemodCapture.TEXT)
             {
-                _diagStreamWriterForTextDemodBit = new StreamWriter(fileInfo.Name, false, System.Text.Encoding.GetEncoding("sjis"));
+                Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+                _diagStreamWriterForTextDemodBit = new StreamWriter(fileInfo.FullName, false, System.Text.Encoding.GetEncoding("sjis"));
                 _diagStreamWriterForTextDemodBit.Write("I Q\n");
                 _diagStreamWriterForTextDemodBit.Close();
-                _diagStreamWriterForTextDemodBit = new StreamWriter(fileInfo.Name, true, System.Text.Encoding.GetEncoding("sjis"));
+                _diagStreamWriterForTextDemodBit = new StreamWriter(fileInfo.FullName, true, System.Text.Encoding.GetEncoding("sjis"));
             }
         }
 
