@@ -32,7 +32,7 @@ namespace BerHost
             _fade = fade;
         }
 
-        internal static BlockDataGen Pn9Frames(int dpdchSlotFormat)
+        private static BlockDataGen Pn9Frames(int dpdchSlotFormat)
         {
             BlockDataGen pn9 = new BlockDataGen(Pn9());
             pn9.BlockSize = new SlotFormat(dpdchSlotFormat).N_Data * 15;
