@@ -59,6 +59,7 @@ namespace Agilent.BasebandStudio.N5103.Hardware
 
     public class HgController
     {
+        private uint _pilotBitsPerFrame = 0;
         private uint _pilotBits = 0;
         private uint _pilotBitErrors = 0;
 
@@ -102,6 +103,7 @@ namespace Agilent.BasebandStudio.N5103.Hardware
         public void InitPilotBits(ulong[] pilot)
         {
             PilotBits = pilot;
+            _pilotBitsPerFrame = (uint)Array.FindAll(pilot, x => (x & 2) != 0).Length;
         }
 
         public void StartDemod()
@@ -130,7 +132,7 @@ namespace Agilent.BasebandStudio.N5103.Hardware
             {
                 if (IsDemodRunning && PilotBits != null)
                 {
-                    _pilotBits += (uint)Array.FindAll(PilotBits, x => (x & 2) != 0).Length;
+                    _pilotBits += _pilotBitsPerFrame;
                     _pilotBitErrors += PilotBitErrorsPerFrame;
                 }
                 return new uint[] { _pilotBits, _pilotBitErrors };
