@@ -159,13 +159,32 @@ namespace Ber.Tests
         {
             Host host = new Host();
             host.Ber.NumberOfBitsOrBlocks = 2000;
+            int totalSeen = 0;
+            host.Ber.OnBerComplete += (sender, e) => totalSeen = host.Ber.TotalBitsBlocks;
             host.StartSession(0);
             host.Stream(10);
 
             Assert.Equal(1, host.Completions);
+            Assert.Equal(2000, totalSeen);
             Assert.Equal(2000, host.Ber.TotalBitsBlocks);
             Assert.Equal(0, host.Ber.ErrorBitsBlocks);
             Assert.Equal(PassFail.Pass, host.Ber.PassFailResult);
+
+            // a 10-frame buffer leaves 6 frames after sync, more than the 4 frames of the 40 ms TTI; then 1-frame buffers
+            host.StartSession(0);
+            host.Ber.ProcessData(host.Uplink.NextBuffer(10));
+            for (int n = 0; n < 40 && host.Completions == 1; n++)
+            {
+                host.Ber.ProcessData(host.Uplink.NextBuffer(1));
+            }
+            Assert.Equal(2, host.Completions);
+            Assert.Equal(0, host.Ber.ErrorBitsBlocks);
+        }
+
+        [Fact]
+        public void ExampleRefusesAnUnknownArgument()
+        {
+            Assert.Equal(1, typeof(Host).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "DCH3", "BER" } }));
         }
 
         [Fact]

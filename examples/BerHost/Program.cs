@@ -33,7 +33,7 @@ namespace BerHost
                 host.Ber.MeasurementType = Enum.Parse<MeasurementType>(type);
                 host.Ber.NumberOfBitsOrBlocks = count;
             }
-            catch (ArgumentOutOfRangeException e)
+            catch (ArgumentException e)
             {
                 Console.WriteLine(e.Message);
                 return 1;

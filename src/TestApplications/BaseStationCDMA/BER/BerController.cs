@@ -358,7 +358,7 @@ namespace Agilent.BasebandStudio.N5103.BER
          set
          {
             double newVal = Math.Round(value, PassFailLimit_DIGIT);
-            if (newVal < PassFailLimit_MIN || value > PassFailLimit_MAX)
+            if (newVal < PassFailLimit_MIN || newVal > PassFailLimit_MAX)
             {
                throw new ArgumentOutOfRangeException("Invalid number of Pass/Fail Limit.  Rounded value must be in the range of " + PassFailLimit_MIN + " and " + PassFailLimit_MAX);
             }
@@ -1198,12 +1198,12 @@ namespace Agilent.BasebandStudio.N5103.BER
       {
          if (_berStateMachine.State == BerInternalState.RUN)
          {
+            UpdateResult();
+
             if (_onBerComplete != null)
             {
                _onBerComplete(this, EventArgs.Empty);
             }
-
-            UpdateResult();
 
             if (MeasurementMode == N5103.BER.MeasurementMode.Single)
             {

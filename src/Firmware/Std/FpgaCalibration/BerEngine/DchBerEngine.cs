@@ -207,10 +207,12 @@ namespace Agilent.BasebandStudio.N5103.BER.Engine {
             nTargetTTI = remain / _symbolsPerMaxTti;
             symbolsPerMaxTti = new object[nTargetTTI * _symbolsPerMaxTti];
 
-            Array.Copy(_restSymbols, 0, symbolsPerMaxTti, 0, _restSymbols.Length);
-            Array.Copy(iqData, 0, symbolsPerMaxTti, _restSymbols.Length, symbolsPerMaxTti.Length - _restSymbols.Length);
+            object[] remainSymbols = new object[remain];
+            Array.Copy(_restSymbols, 0, remainSymbols, 0, _restSymbols.Length);
+            Array.Copy(iqData, 0, remainSymbols, _restSymbols.Length, iqData.Length);
+            Array.Copy(remainSymbols, 0, symbolsPerMaxTti, 0, symbolsPerMaxTti.Length);
             _restSymbols = new object[remain - symbolsPerMaxTti.Length];
-            Array.Copy(iqData, iqData.Length - _restSymbols.Length, _restSymbols, 0, _restSymbols.Length);
+            Array.Copy(remainSymbols, symbolsPerMaxTti.Length, _restSymbols, 0, _restSymbols.Length);
 
             _iqDataGen.SetSourceData(symbolsPerMaxTti);
 
