@@ -9,8 +9,8 @@ namespace Agilent.BasebandStudio.N5103.BER.Engine
 		private int _scale = 256;
 		private int[] _metricTable0 = new int[_decoderTable.Length];
 		private int[] _metricTable1 = new int[_decoderTable.Length];
-		private int[] _initialMetric = new int[256];
-		private int[] _newMetric = new int[256];
+		private int[] _initialMetric = new int[_nState];
+		private int[] _newMetric = new int[_nState];
 		byte[][] _stateBuf = null;
 
 
@@ -49,34 +49,34 @@ namespace Agilent.BasebandStudio.N5103.BER.Engine
 
 		internal object[] Decode(object[] inDat)
 		{
-			object[] _decodedData = new object[inDat.Length/3 - _nTailBits];
-			int[] _prevMetric = new int[256];
-			System.Array.Copy(_initialMetric, 0, _prevMetric, 0, _prevMetric.Length);
+			object[] decodedData = new object[inDat.Length/3 - _nTailBits];
+			int[] prevMetric = new int[_nState];
+			System.Array.Copy(_initialMetric, 0, prevMetric, 0, prevMetric.Length);
 			int pathCntr = 0;
 		 
-			for(int i=0; i<_decodedData.Length; i++)
+			for(int i=0; i<decodedData.Length; i++)
 			{
 				GenerateMetricTable(inDat[i*3], inDat[i*3+1], inDat[i*3+2]);
-				ExtendPath(pathCntr, _prevMetric, false);
-				System.Array.Copy(_newMetric, 0, _prevMetric, 0, _prevMetric.Length);
+				ExtendPath(pathCntr, prevMetric, false);
+				System.Array.Copy(_newMetric, 0, prevMetric, 0, prevMetric.Length);
 				pathCntr++;
 			}
 
-			for(int i=_decodedData.Length; i<_decodedData.Length + _nTailBits; i++)//Tail
+			for(int i=decodedData.Length; i<decodedData.Length + _nTailBits; i++)//Tail
 			{
 				GenerateMetricTable(inDat[i*3], inDat[i*3+1], inDat[i*3+2]);
-				ExtendPath(pathCntr, _prevMetric, true);
-				System.Array.Copy(_newMetric, 0, _prevMetric, 0, _prevMetric.Length);
+				ExtendPath(pathCntr, prevMetric, true);
+				System.Array.Copy(_newMetric, 0, prevMetric, 0, prevMetric.Length);
 				pathCntr++;
 			}
 			
-			byte In = 0;
-			for(int i=_decodedData.Length-1; i>=0; i--)
+			byte state = 0;
+			for(int i=decodedData.Length-1; i>=0; i--)
 			{
-				_decodedData[i] = (object)(_stateBuf[i+8][In] & 0x01);
-				In = _stateBuf[i+8][In];
+				decodedData[i] = _stateBuf[i+_nTailBits][state] & 0x01;
+				state = _stateBuf[i+_nTailBits][state];
 			}
-			return _decodedData;
+			return decodedData;
 		}
 
 		private static int[][] _decoderTable = new int[][]
