@@ -81,13 +81,13 @@ namespace Agilent.BasebandStudio.N5103.BER.Engine {
                 int numberOfBlocks = dpdchSetting.TrchSetting[i].NumberOfBlocks * (dpdchSetting.MaxTTI.nFrames / dpdchSetting.TrchSetting[i].TTI.nFrames);
                 _DecoderOutNode[i] = new CoderNode[numberOfBlocks];
                 for (int j = 0; j < _DecoderOutNode[i].Length; j++, blockIndex++) {
-                    _DecoderOutNode[i][j] = new CoderNode((CoderCell)dpdchDecoder, blockIndex);
+                    _DecoderOutNode[i][j] = new CoderNode(dpdchDecoder, blockIndex);
                 }
             }
 
             _iqDataGen = new BlockDataGen("0");
             _iqDataGen.BlockSize = dpdchDecoder.SymbolPerFrame;
-            CoderNode node = new CoderNode((CoderCell)_iqDataGen);
+            CoderNode node = new CoderNode(_iqDataGen);
             dpdchDecoder.ConnectSourceNode(node);
 
             _symbolsPerMaxTti = dpdchDecoder.SymbolPerFrame * dpdchSetting.MaxTTI.nFrames;
@@ -170,19 +170,19 @@ namespace Agilent.BasebandStudio.N5103.BER.Engine {
 
                 for (int i = 0; i < _DecoderOutNode.Length; i++) {
                     for (int j = 0; j < _DecoderOutNode[i].Length; j++) {
-                        object[] iqTemp = _DecoderOutNode[i][j].GetBlockData();
+                        object[] decodedBlock = _DecoderOutNode[i][j].GetBlockData();
                         if (result == true) { //synced
-                            _blerCounter[i].AddDataBit((int)iqTemp[iqTemp.Length - 1]);
+                            _blerCounter[i].AddDataBit((int)decodedBlock[decodedBlock.Length - 1]);
                             if (i == _targetCh) {
-                                _BertPn9[i].UpdateBerResult(iqTemp, iqTemp.Length - 1, _berCounter[i]);
+                                _BertPn9[i].UpdateBerResult(decodedBlock, decodedBlock.Length - 1, _berCounter[i]);
                             }
                         }
                         else { // not synced
                             if (i == _targetCh) {
-                                if ((int)iqTemp[iqTemp.Length - 1] == 0) {
-                                    _blerCounter[i].AddDataBit((int)iqTemp[iqTemp.Length - 1]);
+                                if ((int)decodedBlock[decodedBlock.Length - 1] == 0) {
+                                    _blerCounter[i].AddDataBit((int)decodedBlock[decodedBlock.Length - 1]);
                                     if (_targetMeas == 1) {
-                                        result = _BertPn9[i].SyncPn9(iqTemp, iqTemp.Length - 1, _berCounter[i]);
+                                        result = _BertPn9[i].SyncPn9(decodedBlock, decodedBlock.Length - 1, _berCounter[i]);
                                     }
                                     else {
                                         result = true;
@@ -197,7 +197,7 @@ namespace Agilent.BasebandStudio.N5103.BER.Engine {
         }
 
         public void Measurement(int[] iqData) {
-            object[] symbolsPerMaxTti = null;
+            object[] targetTtiSymbols = null;
             int remain = 0;
             int nTargetTTI = 0;
 
@@ -205,23 +205,23 @@ namespace Agilent.BasebandStudio.N5103.BER.Engine {
 
             remain = _restSymbols.Length + iqData.Length;
             nTargetTTI = remain / _symbolsPerMaxTti;
-            symbolsPerMaxTti = new object[nTargetTTI * _symbolsPerMaxTti];
+            targetTtiSymbols = new object[nTargetTTI * _symbolsPerMaxTti];
 
             object[] remainSymbols = new object[remain];
             Array.Copy(_restSymbols, 0, remainSymbols, 0, _restSymbols.Length);
             Array.Copy(iqData, 0, remainSymbols, _restSymbols.Length, iqData.Length);
-            Array.Copy(remainSymbols, 0, symbolsPerMaxTti, 0, symbolsPerMaxTti.Length);
-            _restSymbols = new object[remain - symbolsPerMaxTti.Length];
-            Array.Copy(remainSymbols, symbolsPerMaxTti.Length, _restSymbols, 0, _restSymbols.Length);
+            Array.Copy(remainSymbols, 0, targetTtiSymbols, 0, targetTtiSymbols.Length);
+            _restSymbols = new object[remain - targetTtiSymbols.Length];
+            Array.Copy(remainSymbols, targetTtiSymbols.Length, _restSymbols, 0, _restSymbols.Length);
 
-            _iqDataGen.SetSourceData(symbolsPerMaxTti);
+            _iqDataGen.SetSourceData(targetTtiSymbols);
 
             for (int n = 0; n < nTargetTTI; n++) {
                 for (int i = 0; i < _DecoderOutNode.Length; i++) {
                     for (int j = 0; j < _DecoderOutNode[i].Length; j++) {
-                        object[] iqTemp = _DecoderOutNode[i][j].GetBlockData();
-                        _blerCounter[i].AddDataBit((int)iqTemp[iqTemp.Length - 1]);
-                        _BertPn9[i].UpdateBerResult(iqTemp, iqTemp.Length - 1, _berCounter[i]);
+                        object[] decodedBlock = _DecoderOutNode[i][j].GetBlockData();
+                        _blerCounter[i].AddDataBit((int)decodedBlock[decodedBlock.Length - 1]);
+                        _BertPn9[i].UpdateBerResult(decodedBlock, decodedBlock.Length - 1, _berCounter[i]);
                     }
                 }
             }
