@@ -1,5 +1,4 @@
 using System;
-using mwfCE = Agilent.BasebandStudio.N5103.BER.Engine;
 
 namespace Agilent.BasebandStudio.N5103.BER.Engine
 {

@@ -86,17 +86,17 @@ namespace Agilent.BasebandStudio.N5103.BER.Engine
                 N_DataBits += (_dpdchSetting.SlotFormat[i].N_Data * 15);
             }
 
-            RateMatching m_RateMatching;
+            RateMatching rateMatching;
 
-            m_RateMatching = new RateMatching(m_CoderNode_TrchOut.Length, _dpdchSetting.TrchSetting, N_DataBits);
+            rateMatching = new RateMatching(m_CoderNode_TrchOut.Length, _dpdchSetting.TrchSetting, N_DataBits);
 
             for (int i = 0; i < m_CoderNode_TrchOut.Length; i++) {
-                m_RateMatching.ConnectSourceNode(m_CoderNode_TrchOut[i]);
+                rateMatching.ConnectSourceNode(m_CoderNode_TrchOut[i]);
             }
 
-            m_CoderNodeRmOut = new CoderNode[m_RateMatching.NumOfOutPorts];
+            m_CoderNodeRmOut = new CoderNode[rateMatching.NumOfOutPorts];
             for (int i = 0; i < m_CoderNodeRmOut.Length; i++) {
-                m_CoderNodeRmOut[i] = new CoderNode(m_RateMatching, i);
+                m_CoderNodeRmOut[i] = new CoderNode(rateMatching, i);
             }
         }
 
@@ -107,13 +107,13 @@ namespace Agilent.BasebandStudio.N5103.BER.Engine
                 numberOfIn[i] = m_CoderNodeRmOut[i].SizeOfOutBlock;
             }
 
-            DataMux m_DataMux = new DataMux(numberOfIn);
+            DataMux dataMux = new DataMux(numberOfIn);
 
             for( int i = 0; i < _dpdchSetting.N_TrCh; i++){
-                m_DataMux.ConnectSourceNode(m_CoderNodeRmOut[i]);
+                dataMux.ConnectSourceNode(m_CoderNodeRmOut[i]);
             }
 
-            m_CoderNodeTrMuxOut = new CoderNode(m_DataMux);
+            m_CoderNodeTrMuxOut = new CoderNode(dataMux);
         }
 
         // 物理チャネルへ分割
@@ -125,13 +125,13 @@ namespace Agilent.BasebandStudio.N5103.BER.Engine
                 numberOfData[i] = (_dpdchSetting.SlotFormat[i].N_Data * 15);
             }
 
-            PhyChSegmentation m_PhyChSegmentation = new PhyChSegmentation(numberOfData);
-            m_PhyChSegmentation.ConnectSourceNode(m_CoderNodeTrMuxOut);
+            PhyChSegmentation phyChSegmentation = new PhyChSegmentation(numberOfData);
+            phyChSegmentation.ConnectSourceNode(m_CoderNodeTrMuxOut);
 
-            m_CoderNodePhyChSegOut = new CoderNode[m_PhyChSegmentation.NumOfOutPorts];
+            m_CoderNodePhyChSegOut = new CoderNode[phyChSegmentation.NumOfOutPorts];
 
             for (int i = 0; i < m_CoderNodePhyChSegOut.Length; i++) {
-                m_CoderNodePhyChSegOut[i] = new CoderNode(m_PhyChSegmentation, i);
+                m_CoderNodePhyChSegOut[i] = new CoderNode(phyChSegmentation, i);
             }
         }
 

@@ -66,38 +66,38 @@ namespace Agilent.BasebandStudio.N5103.BER.Engine
 		private void GenerateTrchDecoder()
 		{
 			int nTrChSegCntr = 0;
-			TrchDecoderRFSegToCrc[][] m_trchDecoders = new TrchDecoderRFSegToCrc[_dpdchSetting.TrchSetting.Length][];
-			for(int i=0; i<m_trchDecoders.Length; i++)
+			TrchDecoderRFSegToCrc[][] trchDecoders = new TrchDecoderRFSegToCrc[_dpdchSetting.TrchSetting.Length][];
+			for(int i=0; i<trchDecoders.Length; i++)
 			{
-				m_trchDecoders[i] = new TrchDecoderRFSegToCrc[_dpdchSetting.MaxTTI.nFrames/_dpdchSetting.TrchSetting[i].TTI.nFrames];
-				for(int j=0; j<m_trchDecoders[i].Length; j++)
+				trchDecoders[i] = new TrchDecoderRFSegToCrc[_dpdchSetting.MaxTTI.nFrames/_dpdchSetting.TrchSetting[i].TTI.nFrames];
+				for(int j=0; j<trchDecoders[i].Length; j++)
 				{
-					m_trchDecoders[i][j] = new TrchDecoderRFSegToCrc(_dpdchSetting.TrchSetting[i], _scale);
-					for(int k=0; k<m_trchDecoders[i][j].NumOfInPorts; k++)
+					trchDecoders[i][j] = new TrchDecoderRFSegToCrc(_dpdchSetting.TrchSetting[i], _scale);
+					for(int k=0; k<trchDecoders[i][j].NumOfInPorts; k++)
 					{
-						m_trchDecoders[i][j].ConnectSourceNode(m_CoderNodeDeRmOut[nTrChSegCntr++]);
+						trchDecoders[i][j].ConnectSourceNode(m_CoderNodeDeRmOut[nTrChSegCntr++]);
 					}
 				}
 			}
 
 			int totalTrCh = 0;
-			for(int i=0; i<m_trchDecoders.Length; i++)
+			for(int i=0; i<trchDecoders.Length; i++)
 			{
-				for(int j=0; j<m_trchDecoders[i].Length; j++)
+				for(int j=0; j<trchDecoders[i].Length; j++)
 				{
-					totalTrCh +=  m_trchDecoders[i][j].NumOfOutPorts;
+					totalTrCh +=  trchDecoders[i][j].NumOfOutPorts;
 				}
 			}
 			m_CoderNode_TrchOut = new CoderNode[totalTrCh];
 
 			int coderNodeCntr= 0;
-			for(int i=0; i<m_trchDecoders.Length; i++)
+			for(int i=0; i<trchDecoders.Length; i++)
 			{
-				for(int j=0; j<m_trchDecoders[i].Length; j++)
+				for(int j=0; j<trchDecoders[i].Length; j++)
 				{
-					for(int k = 0; k<m_trchDecoders[i][j].NumOfOutPorts; k++)
+					for(int k = 0; k<trchDecoders[i][j].NumOfOutPorts; k++)
 					{
-						m_CoderNode_TrchOut[coderNodeCntr ++] = new CoderNode(m_trchDecoders[i][j], k);
+						m_CoderNode_TrchOut[coderNodeCntr ++] = new CoderNode(trchDecoders[i][j], k);
 					}
 				}
 			}

@@ -30,43 +30,43 @@ namespace Agilent.BasebandStudio.N5103.BER.Engine
 
 			CoderNode radioFrameDeEquOut_1 = new CoderNode(radioFrameDeEqualisation);
 
-			ChannelDecoding channelEncoder = new ChannelDecoding(trchParam.NumberOfChannelCodingOutBits,
+			ChannelDecoding channelDecoder = new ChannelDecoding(trchParam.NumberOfChannelCodingOutBits,
 				trchParam.CodeBlockSize,
 				trchParam.NumberOfCodeBlocks,
 				trchParam.CodingType,
 				trchParam.CodingRate,
 				scale);
-			channelEncoder.ConnectSourceNode(radioFrameDeEquOut_1);
+			channelDecoder.ConnectSourceNode(radioFrameDeEquOut_1);
 
-			CoderNode[] channelDecOut_n = new CoderNode[channelEncoder.NumOfOutPorts];
+			CoderNode[] channelDecOut_n = new CoderNode[channelDecoder.NumOfOutPorts];
 			for(int i = 0; i<channelDecOut_n.Length; i++)
 			{
-				channelDecOut_n[i] = new CoderNode(channelEncoder, i);
+				channelDecOut_n[i] = new CoderNode(channelDecoder, i);
 			}
 			
-			CodeBlockDeSeg codeBlkSeg = new CodeBlockDeSeg(trchParam);
-			for(int i=0; i<codeBlkSeg.NumOfInPorts; i++)
+			CodeBlockDeSeg codeBlkDeSeg = new CodeBlockDeSeg(trchParam);
+			for(int i=0; i<codeBlkDeSeg.NumOfInPorts; i++)
 			{
-				codeBlkSeg.ConnectSourceNode(channelDecOut_n[i]);
+				codeBlkDeSeg.ConnectSourceNode(channelDecOut_n[i]);
 			}
 
-			CoderNode codeBlkSegOut_1 = new CoderNode(codeBlkSeg);
+			CoderNode codeBlkDeSegOut_1 = new CoderNode(codeBlkDeSeg);
 
-			DeConcOfTrBlks concOfTrBlks = new DeConcOfTrBlks(trchParam.BlockSize + trchParam.CrcLength, trchParam.NumberOfBlocks);
-			concOfTrBlks.ConnectSourceNode(codeBlkSegOut_1);
+			DeConcOfTrBlks deConcOfTrBlks = new DeConcOfTrBlks(trchParam.BlockSize + trchParam.CrcLength, trchParam.NumberOfBlocks);
+			deConcOfTrBlks.ConnectSourceNode(codeBlkDeSegOut_1);
 
-			CoderNode[] concOfTrBlkOut_n = new CoderNode[concOfTrBlks.NumOfOutPorts];
-			for(int i=0; i<concOfTrBlkOut_n.Length; i++)
+			CoderNode[] deConcOfTrBlkOut_n = new CoderNode[deConcOfTrBlks.NumOfOutPorts];
+			for(int i=0; i<deConcOfTrBlkOut_n.Length; i++)
 			{
-				concOfTrBlkOut_n[i] = new CoderNode(concOfTrBlks, i);
+				deConcOfTrBlkOut_n[i] = new CoderNode(deConcOfTrBlks, i);
 			}
 
-			CrcCheck[] crcCheker = new CrcCheck[concOfTrBlkOut_n.Length];
-			CoderNode[] crcCheckerOut_n = new CoderNode[concOfTrBlkOut_n.Length];
+			CrcCheck[] crcCheker = new CrcCheck[deConcOfTrBlkOut_n.Length];
+			CoderNode[] crcCheckerOut_n = new CoderNode[deConcOfTrBlkOut_n.Length];
 			for(int i = 0; i<crcCheker.Length; i++)
 			{
 				crcCheker[i] = new CrcCheck(trchParam.CRCSize, trchParam.BlockSize);
-				crcCheker[i].ConnectSourceNode(concOfTrBlkOut_n[i]);
+				crcCheker[i].ConnectSourceNode(deConcOfTrBlkOut_n[i]);
 				crcCheckerOut_n[i] = new CoderNode(crcCheker[i]);
 			}
 
